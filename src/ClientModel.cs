@@ -1,0 +1,3 @@
+public class ClientModel {
+    public bool levelLoaded = false;
+}

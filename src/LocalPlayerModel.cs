@@ -1,0 +1,4 @@
+public class LocalPlayerModel {
+    public UserModel user;
+    public int localCamera; // Camera number
+}
