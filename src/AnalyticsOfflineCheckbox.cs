@@ -36,7 +36,7 @@ public class AnalyticsOfflineCheckbox : MonoBehaviour {
 
 		PlayerPrefs.Save ();
 
-		AnalyticsReporter.SetAllowedToReport (allowStats ? AnalyticsReporter.AllowedToReport.Allowed : AnalyticsReporter.AllowedToReport.NotAllowed);
+		AnalyticsReporter.SetAllowedToReport (allowStats ? AnalyticsReporter.AllowedToReport.Yes : AnalyticsReporter.AllowedToReport.No);
 		Debug.Log("New statistics offline setting: "+allowStats);
 	}
 

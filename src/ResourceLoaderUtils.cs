@@ -30,7 +30,7 @@ public class ResourceLoaderUtils : MonoBehaviour
 	
 	public static IEnumerator LoadDictionaryFromJsonUrl(string url, Action<string> invokeOnError, Action<Dictionary<string, object>> invokeWhenDone)
 	{
-		bool noCache = url.Contains("https://account.levelhub.example/api/racepaths/") || url.Contains("https://account.levelhub.example/api/racerecords/");
+		bool noCache = url.Contains("https://account.levels.example/api/racepaths/") || url.Contains("https://account.levels.example/api/racerecords/");
 		
 		if (alreadyLoadedJsonDictionaries.ContainsKey(url) && !noCache)
 		{

@@ -1,0 +1,8 @@
+public enum GameResult {
+    EscapeWasPressed,
+    Won,
+    Lost,
+    Draw,
+    NoLivesLeft,
+    RaceCompleted
+}

@@ -1,0 +1,4 @@
+public class NetworkSession {
+    public bool isServer;
+    public bool announced = false;
+}

@@ -1,0 +1,10 @@
+public enum ShotType {
+    Shot, // Primary weapon
+    Bomb,
+    Missile,
+    Mine,
+    FixedCannonShot,
+    TargetingCannonShot,
+    CircleShot,
+    Laser
+}

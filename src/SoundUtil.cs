@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public static class SoundUtil
+{
+    //
+    // Plays a clip once at a position, from an object of its own, which stays until the scene ends.
+    // (The engine stand-in has no AudioSource.volume: the volume is not applied.)
+    //
+    public static void PlayClipAt(AudioClip clip, Vector3 position, float volume)
+    {
+        GameObject soundObject = new GameObject("Sound");
+        soundObject.transform.position = position;
+        AudioSource audioSource = soundObject.AddComponent<AudioSource>();
+        audioSource.clip = clip;
+        audioSource.Play();
+    }
+}

@@ -1,0 +1,95 @@
+// Stand-in for the MiniJSON script (MiniJSON.Json): hands the work on to System.Text.Json.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+
+namespace MiniJSON {
+	public static class Json {
+		// Objects become Dictionary<string, object>, arrays List<object>, integers long, other numbers double;
+		// text that is not JSON gives null.
+		public static object Deserialize(string json) {
+			try {
+				using (JsonDocument doc = JsonDocument.Parse(json)) {
+					return ToObject(doc.RootElement);
+				}
+			} catch (Exception) {
+				return null;
+			}
+		}
+
+		static object ToObject(JsonElement e) {
+			switch (e.ValueKind) {
+			case JsonValueKind.Object:
+				Dictionary<string, object> dict = new Dictionary<string, object>();
+				foreach (JsonProperty p in e.EnumerateObject()) {
+					dict[p.Name] = ToObject(p.Value);
+				}
+				return dict;
+			case JsonValueKind.Array:
+				List<object> list = new List<object>();
+				foreach (JsonElement item in e.EnumerateArray()) {
+					list.Add(ToObject(item));
+				}
+				return list;
+			case JsonValueKind.String: return e.GetString();
+			case JsonValueKind.Number:
+				long l;
+				if (e.TryGetInt64(out l)) {
+					return l;
+				}
+				return e.GetDouble();
+			case JsonValueKind.True: return true;
+			case JsonValueKind.False: return false;
+			default: return null;
+			}
+		}
+
+		// Dictionaries (string or enum keys), lists, numbers, strings, bools, null; enum values as their names.
+		public static string Serialize(object obj) {
+			MemoryStream stream = new MemoryStream();
+			using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping })) {
+				Write(writer, obj);
+			}
+			return Encoding.UTF8.GetString(stream.ToArray());
+		}
+
+		static void Write(Utf8JsonWriter w, object value) {
+			if (value == null) {
+				w.WriteNullValue();
+			} else if (value is string || value is Enum || value is char) {
+				w.WriteStringValue(value.ToString());
+			} else if (value is bool) {
+				w.WriteBooleanValue((bool)value);
+			} else if (value is IDictionary) {
+				w.WriteStartObject();
+				foreach (DictionaryEntry entry in (IDictionary)value) {
+					w.WritePropertyName(entry.Key.ToString());
+					Write(w, entry.Value);
+				}
+				w.WriteEndObject();
+			} else if (value is IEnumerable) {
+				w.WriteStartArray();
+				foreach (object item in (IEnumerable)value) {
+					Write(w, item);
+				}
+				w.WriteEndArray();
+			} else if (value is float) {
+				w.WriteNumberValue((float)value);
+			} else if (value is double) {
+				w.WriteNumberValue((double)value);
+			} else if (value is decimal) {
+				w.WriteNumberValue((decimal)value);
+			} else if (value is ulong) {
+				w.WriteNumberValue((ulong)value);
+			} else if (value is IConvertible && ((IConvertible)value).GetTypeCode() >= TypeCode.SByte && ((IConvertible)value).GetTypeCode() <= TypeCode.Int64) {
+				w.WriteNumberValue(Convert.ToInt64(value));
+			} else {
+				w.WriteStringValue(value.ToString());
+			}
+		}
+	}
+}
