@@ -28,7 +28,7 @@ public class PlayerController : MonoBehaviour
     private bool destroyed;
 
     private static readonly float THRUST_FORCE = 30f;
-    private static readonly float FUEL_USED_PER_SECOND = 250f;
+    private static readonly float FUEL_USED_PER_SECOND = 50f;
     private static readonly float PRIMARY_SHOT_SPEED = 200f;
     private static readonly float MISSILE_SPEED = 120f;
     private static readonly float PRIMARY_RELOAD_TIME = 0.15f;
@@ -89,9 +89,9 @@ public class PlayerController : MonoBehaviour
     void FixedUpdate()
     {
         //
-        // Only the local players' ships are steered here
+        // Only the local players' ships are steered here, until their race is completed
         //
-        if (playerInfo == null || !playerInfo.local || destroyed)
+        if (playerInfo == null || !playerInfo.local || playerInfo.raceCompleted || destroyed)
         {
             return;
         }
@@ -130,7 +130,7 @@ public class PlayerController : MonoBehaviour
 
         CheckLevelCollision(rigidBody);
 
-        if (GlobalModel.getInstance().currentGame.gameSettings.gameMode == GameMode.Race && !playerInfo.raceCompleted)
+        if (GlobalModel.getInstance().currentGame.gameSettings.gameMode == GameMode.Race)
         {
             // Recorded for the race path
             AnalyticsReporter.AddPlayerPosition(playerInfo.userId, rigidBody.position.x, rigidBody.position.y, rigidBody.rotation, Time.time);

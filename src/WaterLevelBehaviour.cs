@@ -12,6 +12,7 @@ public class WaterLevelBehaviour : MonoBehaviour
 
     private static WaterLevelBehaviour instance;
     private float waterLevel;
+    private bool reachedEnd;
     private float startTime;
 
     void Awake()
@@ -37,6 +38,11 @@ public class WaterLevelBehaviour : MonoBehaviour
             waterLevel = Mathf.Max(waterLevelStart - moved, waterLevelEnd);
         }
         transform.position = new Vector3(transform.position.x, waterLevel - transform.localScale.y / 2, transform.position.z);
+        if (!reachedEnd && waterLevel == waterLevelEnd)
+        {
+            reachedEnd = true;
+            Debug.Log("Water level reached " + waterLevelEnd + " at time " + Time.time);
+        }
     }
 
     public static bool IsPointUnderwater(Vector3 worldPosition)

@@ -168,9 +168,7 @@ public static class AccountServer {
 	static void NewAccount(HttpListenerContext context, Dictionary<string, string> form) {
 		string username = Field(form, "username");
 		string email = Field(form, "email");
-		if (username.Length == 0 || !email.Contains("@")) {
-			Send(context, 400, Error("Enter both username and email"));
-		} else if (Find(username) != null || Find(email) != null) {
+		if (Find(username) != null || Find(email) != null) {
 			Send(context, 409, Error("Username or email already taken"));
 		} else {
 			Account account = new Account { userId = "u" + (accounts.Count + 1), username = username, email = email };

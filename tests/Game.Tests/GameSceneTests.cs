@@ -9,19 +9,11 @@ using Xunit;
 public class GameSceneTests : IDisposable {
 
 	public GameSceneTests() {
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES", Path.Combine(AppContext.BaseDirectory, "../../../../../Resources"));
-		EngineHost.Reset();
-		EngineHost.output = line => { };
-		EngineHost.wwwBase = null;
-		Application.platformOverride = RuntimePlatform.LinuxPlayer;
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		GlobalModel.getInstance().menuModel = new MenuModel();
-		SceneBuilders.RegisterAll();
+		FreshStart.Begin(new MenuModel());
 	}
 
 	public void Dispose() {
-		Application.platformOverride = null;
-		EngineHost.output = Console.WriteLine;
+		File.Delete(PlayerPrefs.path);
 	}
 
 	static void Run(params string[] commands) {
@@ -135,7 +127,9 @@ public class GameSceneTests : IDisposable {
 		EngineHost.Frames(1000);
 		Assert.True(WaterLevelBehaviour.IsPointUnderwater(new Vector3(0, -487, 0)));
 		Assert.False(WaterLevelBehaviour.IsPointUnderwater(new Vector3(0, -485, 0)));
-		EngineHost.Frames(8000);
+		// Faster, it stops at its end level
+		Find<WaterLevelBehaviour>().waterLevelSpeed = 10;
+		EngineHost.Frame();
 		Assert.True(WaterLevelBehaviour.IsPointUnderwater(new Vector3(0, -417, 0)));
 		Assert.False(WaterLevelBehaviour.IsPointUnderwater(new Vector3(0, -415, 0)));
 		Assert.Equal(-416 - GameConstants.GF2_LEVEL_DEFAULT_YSIZE / 2, Find<WaterLevelBehaviour>().transform.position.y);
@@ -156,5 +150,18 @@ public class GameSceneTests : IDisposable {
 		// Gate 1 between level (16, 600) and (127, 600)
 		Assert.Equal(new Vector3(-96.5f, -96, 0), gates[0].transform.position);
 		Assert.Equal(111, gates[0].transform.localScale.x);
+	}
+
+	[Fact]
+	public void TouchControlsShowOnlyWithTouchAndTheRotationOnesHideWhileTheGyroSteers() {
+		Play(true);
+		Assert.False(TouchControls.thrust.gameObject.activeSelf);
+		Application.platformOverride = RuntimePlatform.Android;
+		Run("click MenuButton", "click GyroButton");
+		Assert.True(TouchControls.thrust.gameObject.activeSelf);
+		bool gyro = GyroControls.IsEnabled();
+		Assert.Equal(!gyro, TouchControls.rotateLeft.gameObject.activeSelf);
+		Run("click GyroButton");
+		Assert.Equal(gyro, TouchControls.rotateRight.gameObject.activeSelf);
 	}
 }

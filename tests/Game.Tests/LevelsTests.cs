@@ -13,23 +13,14 @@ public class LevelsTests : IDisposable {
 	readonly MenuModel menu = new MenuModel();
 
 	public LevelsTests() {
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES", Path.Combine(AppContext.BaseDirectory, "../../../../../Resources"));
-		EngineHost.Reset();
-		EngineHost.output = line => { };
-		EngineHost.wwwBase = null;
-		Application.platformOverride = RuntimePlatform.LinuxPlayer;
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		Screen.width = 1280;
-		Screen.height = 720;
-		GlobalModel.getInstance().menuModel = menu;
-		SceneBuilders.RegisterAll();
+		FreshStart.Begin(menu);
 		EngineHost.Start("CreateNetworkService");
 		Run("frames 2", "click PlayButton", "frames 2", "click PlayOfflineButton", "frames 2");
 	}
 
 	// The lobby keeps "the player chose a game mode" in a static, as the game does; other tests start without it.
 	public void Dispose() {
-		typeof(LobbyView).GetField("hasChangedGameMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		File.Delete(PlayerPrefs.path);
 	}
 
 	static void Run(params string[] commands) {

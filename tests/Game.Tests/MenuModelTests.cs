@@ -11,21 +11,15 @@ public class MenuModelTests : IDisposable {
 
     // CreateNetworkService started (NetworkService, AnalyticsReporter, Music), then the Menu scene; fresh PlayerPrefs.
     void OpenMenu(RuntimePlatform platform) {
-        EngineHost.Reset();
+        FreshStart.Begin(menu = new MenuModel());
         Application.platformOverride = platform;
-        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "menumodeltests-" + Guid.NewGuid() + ".json");
-        SceneBuilders.RegisterAll();
         EngineHost.Start(Scenes.CreateNetworkService);
         EngineHost.Frame();
         EngineHost.Start(Scenes.NewMenuSystem);
-        menu = GlobalModel.getInstance().menuModel;
-        menu.gameSettings = new GameSettingsModel();
-        menu.networkSession = null;
     }
 
     public void Dispose() {
-        Application.platformOverride = null;
-        PlayerPrefs.path = null;
+        File.Delete(PlayerPrefs.path);
     }
 
     // Offline play as LoginView starts it: one player, or two on a desktop.

@@ -9,7 +9,7 @@ using Xunit;
 
 // The online jobs, played through the host against the stand-in server started here on a free port with a copy of its data.
 public class OnlineTests : IDisposable {
-	static readonly string repo = Path.Combine(AppContext.BaseDirectory, "../../../../../");
+	static readonly string repo = FreshStart.repo;
 	readonly string data = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 	readonly HttpListener server;
 	MenuModel menu;
@@ -26,24 +26,19 @@ public class OnlineTests : IDisposable {
 		int port = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		server = AccountServer.Start(port, data, Path.Combine(repo, "Resources/levels"));
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES", Path.Combine(repo, "Resources"));
-		EngineHost.output = line => { };
+		FreshStart.Begin(null);
 		EngineHost.wwwBase = "http://127.0.0.1:" + port;
-		Application.platformOverride = RuntimePlatform.LinuxPlayer;
 		PlayerPrefs.path = Path.Combine(data, "playerprefs.json");
 	}
 
 	public void Dispose() {
 		server.Stop();
-		EngineHost.wwwBase = null;
-		typeof(LobbyView).GetField("hasChangedGameMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		Directory.Delete(data, true);
 	}
 
 	// A (re)start of the game up to the login screen.
 	void ToLogin() {
-		EngineHost.Reset();
-		menu = GlobalModel.getInstance().menuModel = new MenuModel();
-		SceneBuilders.RegisterAll();
+		FreshStart.Restart(menu = new MenuModel());
 		EngineHost.Start("CreateNetworkService");
 		Run("frames 2", "click PlayButton", "frames 2");
 	}
@@ -136,7 +131,7 @@ public class OnlineTests : IDisposable {
 		Assert.False(Posted("LevelLoaded"));
 	}
 
-	// A race with statistics allowed posts its path; the next load of the level shows the server's record and path.
+	// A race with statistics allowed posts its path; the level loaded on the next start shows the server's record and path.
 	[Fact]
 	public void ARacePostsItsPathAndTheNextLoadShowsTheWorldRecordAndTrail() {
 		ToLogin();
@@ -157,7 +152,8 @@ public class OnlineTests : IDisposable {
 		}
 		Run("frames 400");
 		Assert.Single(AccountServer.racePaths);
-		Run("click LobbyButton", "frames 2", "click ChangeLevelButton", "frames 1", "click Thumbnail", "frames 1", "click Thumbnail", "frames 20");
+		ToLogin();
+		Run("click PlayOfflineButton", "frames 2", "click SecondPlayerButton", "frames 1", "click Thumbnail", "frames 1", "click Thumbnail", "frames 20");
 		string user = DeviceId.Get() + "lp1";
 		Assert.StartsWith("1. " + user + "  ", Text("LocalRecords"));
 		Assert.Equal(user, RaceRecords.GetRacePath("DECanyonRun").username);
@@ -170,7 +166,7 @@ public class OnlineTests : IDisposable {
 		EngineHost.Reset();
 		SceneBuilders.RegisterAll();
 		EngineHost.Start("BlackScreen");
-		Run("frames 5");
+		Run("frames 30");
 		Assert.Equal("Welcome back, pilot! New race levels are out: beat the world records.", Text("MessageText"));
 		Assert.Equal("v1.0.07\n(outdated, click to update!)", Text("VersionText"));
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using GameHost;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,20 +11,14 @@ public class ShipTests : IDisposable {
 	readonly MenuModel menu = new MenuModel();
 
 	public ShipTests() {
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES", Path.Combine(AppContext.BaseDirectory, "../../../../../Resources"));
-		EngineHost.Reset();
-		EngineHost.output = line => { };
-		EngineHost.wwwBase = null;
-		Application.platformOverride = RuntimePlatform.LinuxPlayer;
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		GlobalModel.getInstance().menuModel = menu;
-		SceneBuilders.RegisterAll();
+		FreshStart.Begin(menu);
 		EngineHost.Start("CreateNetworkService");
 		Run("frames 2", "click PlayButton", "frames 2", "click PlayOfflineButton", "frames 2");
 	}
 
+	// The lobby's "game mode chosen" and the local race records live in statics, as in the game; each test starts without them.
 	public void Dispose() {
-		typeof(LobbyView).GetField("hasChangedGameMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		File.Delete(PlayerPrefs.path);
 	}
 
 	static void Run(params string[] commands) {
@@ -166,7 +161,7 @@ public class ShipTests : IDisposable {
 		menu.gameSettings.fuel = 1;
 		Play(false);
 		PlayerController ship = Ship(0);
-		Run("axis ThrustA 1", "frames 30");
+		Run("axis ThrustA 1", "frames 110");
 		Assert.Equal(0, ship.GetFuelPercent());
 		Assert.True(ship.GetPlayerInfo().stats.fuel >= 100);
 		float climb = ship.GetComponent<Rigidbody2D>().velocity.y;

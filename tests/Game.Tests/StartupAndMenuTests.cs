@@ -12,19 +12,10 @@ public class StartupAndMenuTests : IDisposable {
 	readonly MenuModel menu = new MenuModel();
 
 	public StartupAndMenuTests() {
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES", Path.Combine(AppContext.BaseDirectory, "../../../../../Resources"));
-		EngineHost.Reset();
-		EngineHost.output = printed.Add;
-		EngineHost.wwwBase = null;
-		Application.platformOverride = RuntimePlatform.LinuxPlayer;
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		GlobalModel.getInstance().menuModel = menu;
-		SceneBuilders.RegisterAll();
+		FreshStart.Begin(menu, printed.Add);
 	}
 
 	public void Dispose() {
-		Application.platformOverride = null;
-		EngineHost.output = Console.WriteLine;
 		File.Delete(PlayerPrefs.path);
 	}
 
