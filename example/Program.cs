@@ -58,6 +58,12 @@ public static class Program {
 		case "type":
 			Find(arg).GetComponent<InputField>().text = rest;
 			break;
+		case "tilt":
+			EngineHost.SetTilt(new Vector3(Number(arg), -1, 0));
+			break;
+		case "size":
+			Screen.SetResolution(int.Parse(arg), int.Parse(rest), Screen.fullScreen);
+			break;
 		case "slide":
 			Find(arg).GetComponent<Slider>().value = Number(rest);
 			break;

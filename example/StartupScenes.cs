@@ -47,8 +47,9 @@ public static partial class SceneBuilders {
 
 	static void BuildWarningIfOldVersion() {
 		CheckIfBestBeforeDateHasPassed check = Node("BestBeforeCheck", null).AddComponent<CheckIfBestBeforeDateHasPassed>();
-		check.expiryYear = 2027;
-		check.expiryMonth = 3;
+		// best before the month after the beta ended (ClickOkOnBetaScreen's 2015-12-31)
+		check.expiryYear = 2016;
+		check.expiryMonth = 1;
 		GameObject canvas = Node("WarningCanvas", null);
 		check.showMessage = canvas.AddComponent<Canvas>();
 		Label("WarningText", canvas, "This version of the game is too old. Please download the latest version.");

@@ -140,6 +140,11 @@ public class PlayerController : MonoBehaviour
     float GetRotationInput()
     {
         float rotation = Input.GetAxis(playerControls.axisForRotation);
+        if (GyroControls.IsEnabled())
+        {
+            // The device's tilt steers
+            rotation = Input.gyro.gravity.x;
+        }
         if (Touched(TouchControls.rotateLeft))
         {
             rotation -= 1;

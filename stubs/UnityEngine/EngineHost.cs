@@ -90,6 +90,7 @@ namespace UnityEngine {
 		public static void ReleaseKey(KeyCode k) { Input.up.Add(k); Input.held.Remove(k); }
 		public static void PressButton(string name) { Input.buttonsDown.Add(name); }
 		public static void SetAxis(string name, float v) { Input.axes[name] = v; }
+		public static void SetTilt(Vector3 gravity) { Input.gyro.gravity = gravity; }
 		public static void SendMessageTo(GameObject go, string method) { go.SendMessage(method, null, SendMessageOptions.DontRequireReceiver); }
 		public static List<GameObject> Roots() { return new List<GameObject>(roots); }
 

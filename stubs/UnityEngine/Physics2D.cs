@@ -1,5 +1,5 @@
 // Stand-in for Unity's 2D physics: Rigidbody2D moved by velocity, gravity and forces in each fixed step, and
-// Collider2D overlaps (boxes axis-aligned, circles) sending OnTriggerEnter2D/Stay2D/Exit2D to both sides.
+// Collider2D overlaps (boxes turned with their object against circles, axis-aligned against boxes; circles) sending OnTriggerEnter2D/Stay2D/Exit2D to both sides.
 using System;
 using System.Collections.Generic;
 
@@ -110,8 +110,12 @@ namespace UnityEngine {
 				float r = ((CircleCollider2D)a).radius * Math.Max(sa.x, sa.y);
 				float dx, dy;
 				if (boxB != null) {
-					dx = ca.x - Math.Clamp(ca.x, cb.x - boxB.size.x * sb.x / 2, cb.x + boxB.size.x * sb.x / 2);
-					dy = ca.y - Math.Clamp(ca.y, cb.y - boxB.size.y * sb.y / 2, cb.y + boxB.size.y * sb.y / 2);
+					// the circle's centre in the box's own frame, turned with the box
+					double turn = -b.transform.rotation.eulerAngles.z * Math.PI / 180;
+					float lx = (float)((ca.x - cb.x) * Math.Cos(turn) - (ca.y - cb.y) * Math.Sin(turn));
+					float ly = (float)((ca.x - cb.x) * Math.Sin(turn) + (ca.y - cb.y) * Math.Cos(turn));
+					dx = lx - Math.Clamp(lx, -boxB.size.x * sb.x / 2, boxB.size.x * sb.x / 2);
+					dy = ly - Math.Clamp(ly, -boxB.size.y * sb.y / 2, boxB.size.y * sb.y / 2);
 				} else {
 					r += ((CircleCollider2D)b).radius * Math.Max(sb.x, sb.y);
 					dx = ca.x - cb.x;

@@ -39,6 +39,7 @@ namespace UnityEngine {
 
 	public class Gyroscope {
 		public bool enabled;
+		public Vector3 gravity { get; internal set; } // the device's tilt, set by the host
 	}
 
 	// Set by the host (EngineHost.PressKey, PressButton, SetAxis); "down" and "up" last one frame.

@@ -6,27 +6,11 @@ using UnityEngine;
 using Xunit;
 
 // The Game scene as the lobby starts it in the host: terrain, shots, targeting cannon, water and race gates.
-public class GameSceneTests : IDisposable {
-
-	public GameSceneTests() {
-		FreshStart.Begin(new MenuModel());
-	}
-
-	public void Dispose() {
-		File.Delete(PlayerPrefs.path);
-	}
-
-	static void Run(params string[] commands) {
-		foreach (string command in commands) {
-			Program.Run(command);
-		}
-	}
-
+public class GameSceneTests : GameTest {
 	// Offline from the login screen to the lobby of Twin Caves (a dogfight) or Canyon Run (a race), then into
 	// the Game scene until both local ships are out.
 	static void Play(bool twinCaves) {
-		EngineHost.Start("CreateNetworkService");
-		Run("frames 2", "click PlayButton", "frames 2", "click PlayOfflineButton", "frames 2");
+		ToLevelSelector();
 		if (twinCaves) {
 			Run("axis HorizontalA -1", "frames 1", "axis HorizontalA 0", "frames 10", "axis ThrustA 1", "frames 1", "axis ThrustA 0", "frames 20");
 		} else {

@@ -9,28 +9,9 @@ using UnityEngine.UI;
 using Xunit;
 
 // The level selector, the lobby and their layout helpers, played through the host; then the level rules and data.
-public class LevelsTests : IDisposable {
-	readonly MenuModel menu = new MenuModel();
-
+public class LevelsTests : GameTest {
 	public LevelsTests() {
-		FreshStart.Begin(menu);
-		EngineHost.Start("CreateNetworkService");
-		Run("frames 2", "click PlayButton", "frames 2", "click PlayOfflineButton", "frames 2");
-	}
-
-	// The lobby keeps "the player chose a game mode" in a static, as the game does; other tests start without it.
-	public void Dispose() {
-		File.Delete(PlayerPrefs.path);
-	}
-
-	static void Run(params string[] commands) {
-		foreach (string command in commands) {
-			Program.Run(command);
-		}
-	}
-
-	static string Text(string name) {
-		return Program.Find(name).GetComponent<Text>().text;
+		ToLevelSelector();
 	}
 
 	static bool Shown(string name) {

@@ -6,20 +6,13 @@ using UnityEngine;
 using Xunit;
 
 // The menu's models and controllers, driven through the controllers MenuSingleton creates in the host's Menu scene.
-public class MenuModelTests : IDisposable {
-    MenuModel menu;
-
+public class MenuModelTests : GameTest {
     // CreateNetworkService started (NetworkService, AnalyticsReporter, Music), then the Menu scene; fresh PlayerPrefs.
     void OpenMenu(RuntimePlatform platform) {
-        FreshStart.Begin(menu = new MenuModel());
         Application.platformOverride = platform;
         EngineHost.Start(Scenes.CreateNetworkService);
         EngineHost.Frame();
         EngineHost.Start(Scenes.NewMenuSystem);
-    }
-
-    public void Dispose() {
-        File.Delete(PlayerPrefs.path);
     }
 
     // Offline play as LoginView starts it: one player, or two on a desktop.

@@ -6,19 +6,9 @@ using UnityEngine;
 using Xunit;
 
 // Each network message as the network would deliver it: the [RPC] receiver of NetworkService on the other machine.
-public class NetworkServiceTests : IDisposable {
-	readonly MenuModel menu = new MenuModel();
-
+public class NetworkServiceTests : GameTest {
 	public NetworkServiceTests() {
-		FreshStart.Begin(menu);
-		EngineHost.Start("CreateNetworkService");
-		foreach (string command in new[] { "frames 2", "click PlayButton", "frames 2", "click PlayOfflineButton", "frames 1" }) {
-			Program.Run(command);
-		}
-	}
-
-	public void Dispose() {
-		File.Delete(PlayerPrefs.path);
+		ToLevelSelector();
 	}
 
 	NetworkService Service() {

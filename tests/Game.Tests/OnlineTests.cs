@@ -8,11 +8,9 @@ using UnityEngine.UI;
 using Xunit;
 
 // The online jobs, played through the host against the stand-in server started here on a free port with a copy of its data.
-public class OnlineTests : IDisposable {
-	static readonly string repo = FreshStart.repo;
+public class OnlineTests : GameTest {
 	readonly string data = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 	readonly HttpListener server;
-	MenuModel menu;
 
 	public OnlineTests() {
 		string shipped = Path.Combine(repo, "stubs/AccountServer/data");
@@ -26,35 +24,24 @@ public class OnlineTests : IDisposable {
 		int port = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		server = AccountServer.Start(port, data, Path.Combine(repo, "Resources/levels"));
-		FreshStart.Begin(null);
 		EngineHost.wwwBase = "http://127.0.0.1:" + port;
 		PlayerPrefs.path = Path.Combine(data, "playerprefs.json");
 	}
 
-	public void Dispose() {
+	public override void Dispose() {
 		server.Stop();
 		Directory.Delete(data, true);
 	}
 
 	// A (re)start of the game up to the login screen.
 	void ToLogin() {
-		FreshStart.Restart(menu = new MenuModel());
+		Restart();
 		EngineHost.Start("CreateNetworkService");
 		Run("frames 2", "click PlayButton", "frames 2");
 	}
 
 	void LogIn(string name, string password) {
 		Run("type EmailField " + name, "type PasswordField " + password, "click LoginButton", "frames 2");
-	}
-
-	static void Run(params string[] commands) {
-		foreach (string command in commands) {
-			Program.Run(command);
-		}
-	}
-
-	static string Text(string name) {
-		return Program.Find(name).GetComponent<Text>().text;
 	}
 
 	static bool Posted(string eventType) {
@@ -163,10 +150,8 @@ public class OnlineTests : IDisposable {
 
 	[Fact]
 	public void LogoScreenShowsTheMessageOfTheDayAndThatTheVersionIsOutdated() {
-		EngineHost.Reset();
-		SceneBuilders.RegisterAll();
 		EngineHost.Start("BlackScreen");
-		Run("frames 30");
+		Run("frames 5", "key Return", "frames 30");
 		Assert.Equal("Welcome back, pilot! New race levels are out: beat the world records.", Text("MessageText"));
 		Assert.Equal("v1.0.07\n(outdated, click to update!)", Text("VersionText"));
 	}

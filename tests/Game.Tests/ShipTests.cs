@@ -7,28 +7,9 @@ using UnityEngine.UI;
 using Xunit;
 
 // The ship's jobs played through the host: dogfight, race, in-game menu, game over; then the ship's rules.
-public class ShipTests : IDisposable {
-	readonly MenuModel menu = new MenuModel();
-
+public class ShipTests : GameTest {
 	public ShipTests() {
-		FreshStart.Begin(menu);
-		EngineHost.Start("CreateNetworkService");
-		Run("frames 2", "click PlayButton", "frames 2", "click PlayOfflineButton", "frames 2");
-	}
-
-	// The lobby's "game mode chosen" and the local race records live in statics, as in the game; each test starts without them.
-	public void Dispose() {
-		File.Delete(PlayerPrefs.path);
-	}
-
-	static void Run(params string[] commands) {
-		foreach (string command in commands) {
-			Program.Run(command);
-		}
-	}
-
-	static string Text(string name) {
-		return Program.Find(name).GetComponent<Text>().text;
+		ToLevelSelector();
 	}
 
 	// Twin Caves (dogfight, white against blue) or Canyon Run (race, one player) from the level selector into the game.

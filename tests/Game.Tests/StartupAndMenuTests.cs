@@ -7,26 +7,11 @@ using UnityEngine.UI;
 using Xunit;
 
 // The start-up and menu jobs, typed into the host as a player would.
-public class StartupAndMenuTests : IDisposable {
-	readonly List<string> printed = new List<string>();
-	readonly MenuModel menu = new MenuModel();
+public class StartupAndMenuTests : GameTest {
+	static readonly List<string> printed = new List<string>();
 
-	public StartupAndMenuTests() {
-		FreshStart.Begin(menu, printed.Add);
-	}
-
-	public void Dispose() {
-		File.Delete(PlayerPrefs.path);
-	}
-
-	static void Run(params string[] commands) {
-		foreach (string command in commands) {
-			Program.Run(command);
-		}
-	}
-
-	static string Text(string name) {
-		return Program.Find(name).GetComponent<Text>().text;
+	public StartupAndMenuTests() : base(printed.Add) {
+		printed.Clear();
 	}
 
 	void ToMenu() {
@@ -36,25 +21,17 @@ public class StartupAndMenuTests : IDisposable {
 	}
 
 	[Fact]
-	public void StartUpReachesTheLogoScreenWithVersionAndNoNetworkMessage() {
+	public void StartUpShowsTheBestBeforeWarningThenTheLogoScreenWithVersionAndNoNetworkMessage() {
 		EngineHost.Start("BlackScreen");
 		Run("frames 5");
+		Assert.Equal("WarningIfOldVersion", EngineHost.sceneName);
+		Assert.Contains("too old", Text("WarningText"));
+		Run("key Space", "frames 2");
 		Assert.Equal("LogoScreen", EngineHost.sceneName);
 		Assert.Equal("v1.0.07", Text("VersionText"));
 		Assert.NotEqual("", Text("CreditLine"));
 		Run("frames 30");
 		Assert.Equal("No network?", Text("MessageText"));
-	}
-
-	[Fact]
-	public void AnExpiredVersionShowsTheWarningUntilAKeyIsPressed() {
-		EngineHost.Start("WarningIfOldVersion");
-		Program.Find("BestBeforeCheck").GetComponent<CheckIfBestBeforeDateHasPassed>().expiryYear = 2026;
-		Run("frames 3");
-		Assert.Equal("WarningIfOldVersion", EngineHost.sceneName);
-		Assert.Contains("too old", Text("WarningText"));
-		Run("key Space", "frames 1");
-		Assert.Equal("LogoScreen", EngineHost.sceneName);
 	}
 
 	[Fact]

@@ -3,25 +3,32 @@ using System.IO;
 using System.Reflection;
 using GameHost;
 using UnityEngine;
+using UnityEngine.UI;
 
-// What a new run of the program begins with, for each test: the engine emptied and the scenes registered,
-// PlayerPrefs in a new file, no server, and none of the game's static caches of an earlier run.
-static class FreshStart {
+// A test of the game as a new run of the program begins it: the engine emptied and the scenes registered,
+// PlayerPrefs in a new file, no server, and none of the game's static caches of an earlier run. It then
+// drives the host with typed commands, as a player does.
+public abstract class GameTest : IDisposable {
 	public static readonly string repo = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
+	protected MenuModel menu;
 
-	public static void Begin(MenuModel menu, Action<string> output = null) {
+	protected GameTest(Action<string> output = null) {
 		Environment.SetEnvironmentVariable("UNITY_RESOURCES", Path.Combine(repo, "Resources"));
 		EngineHost.output = output ?? (line => { });
 		EngineHost.wwwBase = null;
 		Application.platformOverride = RuntimePlatform.LinuxPlayer;
 		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		Restart(menu);
+		Restart();
+	}
+
+	public virtual void Dispose() {
+		File.Delete(PlayerPrefs.path);
 	}
 
 	// The program started again: PlayerPrefs and the settings stay.
-	public static void Restart(MenuModel menu) {
+	protected void Restart() {
 		EngineHost.Reset();
-		GlobalModel.getInstance().menuModel = menu;
+		GlobalModel.getInstance().menuModel = menu = new MenuModel();
 		GlobalModel.getInstance().currentGame = null;
 		ResourceLoaderUtils.SetOfflineMode(true);
 		ResourceLoaderUtils.SetOfflineMode(false); // empties the cache of downloaded JSON
@@ -34,5 +41,21 @@ static class FreshStart {
 
 	static void Set(Type type, string field, object value) {
 		type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+	}
+
+	protected static void Run(params string[] commands) {
+		foreach (string command in commands) {
+			Program.Run(command);
+		}
+	}
+
+	protected static string Text(string name) {
+		return Program.Find(name).GetComponent<Text>().text;
+	}
+
+	// From the logo screen's play button to offline play: the level selector.
+	protected static void ToLevelSelector() {
+		EngineHost.Start("CreateNetworkService");
+		Run("frames 2", "click PlayButton", "frames 2", "click PlayOfflineButton", "frames 2");
 	}
 }
