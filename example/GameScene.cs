@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 namespace GameHost {
 
@@ -77,11 +76,7 @@ public static partial class SceneBuilders {
 		GameObject canvas = Node("GameCanvas", null);
 		BuildInGameMenu(canvas);
 		BuildTouchControls(canvas);
-		GameObject events = Node("EventSystem", null);
-		events.AddComponent<EventSystem>();
-		events.AddComponent<StandaloneInputModule>();
-		events.AddComponent<TouchInputModule>();
-		events.AddComponent<TouchFriendlyEventSystem>();
+		BuildEventSystem<TouchFriendlyEventSystem>();
 
 		GameObject trail = Node("RaceTrail", null);
 		trail.AddComponent<LineRenderer>();

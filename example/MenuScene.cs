@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 namespace GameHost {
 
@@ -31,11 +30,7 @@ public static partial class SceneBuilders {
 		Press("ReturnToGameButton", dialog).onClick.AddListener(exit.ReturnToGame);
 		dialog.SetActive(false);
 
-		GameObject events = Node("EventSystem", null);
-		events.AddComponent<EventSystem>();
-		events.AddComponent<StandaloneInputModule>();
-		events.AddComponent<TouchInputModule>();
-		events.AddComponent<GUIEventSystem>();
+		BuildEventSystem<GUIEventSystem>();
 	}
 
 	static void BuildLoginView(GameObject canvas) {

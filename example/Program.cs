@@ -100,29 +100,11 @@ public static class Program {
 
 	// The first active object of that name, in hierarchy order.
 	public static GameObject Find(string name) {
-		foreach (GameObject root in EngineHost.Roots()) {
-			GameObject found = Find(root, name);
-			if (found != null) {
-				return found;
-			}
+		GameObject found = GameObject.Find(name);
+		if (found == null) {
+			throw new ArgumentException("no active object named " + name);
 		}
-		throw new ArgumentException("no active object named " + name);
-	}
-
-	static GameObject Find(GameObject go, string name) {
-		if (!go.activeSelf) {
-			return null;
-		}
-		if (go.name == name) {
-			return go;
-		}
-		for (int i = 0; i < go.transform.childCount; i++) {
-			GameObject found = Find(go.transform.GetChild(i).gameObject, name);
-			if (found != null) {
-				return found;
-			}
-		}
-		return null;
+		return found;
 	}
 
 	static void Show(GameObject go) {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 namespace GameHost {
 
@@ -36,6 +37,15 @@ public static partial class SceneBuilders {
 
 	static Button Press(string name, GameObject parent) {
 		return Node(name, parent).AddComponent<Button>();
+	}
+
+	// The UI's event system, with the scene's script that chooses its input module.
+	static void BuildEventSystem<T>() where T : TouchFriendlyEventSystem {
+		GameObject events = Node("EventSystem", null);
+		events.AddComponent<EventSystem>();
+		events.AddComponent<StandaloneInputModule>();
+		events.AddComponent<TouchInputModule>();
+		events.AddComponent<T>();
 	}
 
 	static void BuildBlackScreen() {

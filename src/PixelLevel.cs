@@ -50,8 +50,8 @@ public class PixelLevel : MonoBehaviour
     /// </summary>
     public CollisionType CheckCollision(float x, float y, bool onlyIndestructible)
     {
-        int px = Mathf.FloorToInt(x) + width / 2;
-        int py = Mathf.FloorToInt(height / 2 - y);
+        int px = LevelX(x);
+        int py = LevelY(y);
         if (px < 0 || py < 0 || px >= width || py >= height)
         {
             return CollisionType.LEVEL_LIMIT;
@@ -77,7 +77,18 @@ public class PixelLevel : MonoBehaviour
     /// </summary>
     public int RemoveDestructibleAround(Vector2 worldPosition, int radius)
     {
-        return RemoveInArea(Mathf.FloorToInt(worldPosition.x) + width / 2, Mathf.FloorToInt(height / 2 - worldPosition.y), radius, radius, false);
+        return RemoveInArea(LevelX(worldPosition.x), LevelY(worldPosition.y), radius, radius, false);
+    }
+
+    // World position to level pixel
+    int LevelX(float x)
+    {
+        return Mathf.FloorToInt(x) + width / 2;
+    }
+
+    int LevelY(float y)
+    {
+        return Mathf.FloorToInt(height / 2 - y);
     }
 
     int RemoveInArea(int x, int y, int xRadius, int yRadius, bool all)

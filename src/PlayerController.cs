@@ -74,11 +74,6 @@ public class PlayerController : MonoBehaviour
     public void SetPlayerInfo(PlayerInfo playerInfo)
     {
         this.playerInfo = playerInfo;
-        if (playerInfo.nextRaceGateNumber == 0)
-        {
-            // A race starts at gate 1
-            playerInfo.nextRaceGateNumber = 1;
-        }
     }
 
     public PlayerInfo GetPlayerInfo()

@@ -12,7 +12,7 @@ public class PlayerInfo {
     public bool raceCompleted = false;
     public List<float> raceLapTimes = new List<float>();
     public float currentRaceLapStarted;
-    public int nextRaceGateNumber;
+    public int nextRaceGateNumber = 1; // A race starts at gate 1
 
     public RaceResult CalculateRaceResult() {
         RaceResult result = new RaceResult();

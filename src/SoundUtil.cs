@@ -4,7 +4,6 @@ public static class SoundUtil
 {
     //
     // Plays a clip once at a position, from an object of its own, which stays until the scene ends.
-    // (The engine stand-in has no AudioSource.volume: the volume is not applied.)
     //
     public static void PlayClipAt(AudioClip clip, Vector3 position, float volume)
     {
@@ -12,6 +11,7 @@ public static class SoundUtil
         soundObject.transform.position = position;
         AudioSource audioSource = soundObject.AddComponent<AudioSource>();
         audioSource.clip = clip;
+        audioSource.volume = volume;
         audioSource.Play();
     }
 }

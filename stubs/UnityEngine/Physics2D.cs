@@ -35,12 +35,8 @@ namespace UnityEngine {
 		public Vector2 offset;
 
 		internal Vector2 Scale() {
-			float x = 1, y = 1;
-			for (Transform t = transform; t != null; t = t.parent) {
-				x *= t.localScale.x;
-				y *= t.localScale.y;
-			}
-			return new Vector2(Math.Abs(x), Math.Abs(y));
+			Vector3 s = transform.lossyScale;
+			return new Vector2(Math.Abs(s.x), Math.Abs(s.y));
 		}
 
 		internal Vector2 Center() {

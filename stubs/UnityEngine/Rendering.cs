@@ -63,6 +63,7 @@ namespace UnityEngine {
 
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
+		public float volume = 1;
 
 		public void Play() {
 		}

@@ -11,11 +11,7 @@ public class GameSceneTests : GameTest {
 	// the Game scene until both local ships are out.
 	static void Play(bool twinCaves) {
 		ToLevelSelector();
-		if (twinCaves) {
-			Run("axis HorizontalA -1", "frames 1", "axis HorizontalA 0", "frames 10", "axis ThrustA 1", "frames 1", "axis ThrustA 0", "frames 20");
-		} else {
-			Run("click Thumbnail", "frames 1", "click Thumbnail", "frames 20");
-		}
+		ToLobby(twinCaves);
 		Run("click StartGameButton");
 		while (EngineHost.sceneName != "Game") {
 			EngineHost.Frame();

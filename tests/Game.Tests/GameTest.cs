@@ -58,4 +58,13 @@ public abstract class GameTest : IDisposable {
 		EngineHost.Start("CreateNetworkService");
 		Run("frames 2", "click PlayButton", "frames 2", "click PlayOfflineButton", "frames 2");
 	}
+
+	// From the level selector to the lobby of Twin Caves (a dogfight) or Canyon Run (a race).
+	protected static void ToLobby(bool twinCaves) {
+		if (twinCaves) {
+			Run("axis HorizontalA -1", "frames 1", "axis HorizontalA 0", "frames 10", "axis ThrustA 1", "frames 1", "axis ThrustA 0", "frames 20");
+		} else {
+			Run("click Thumbnail", "frames 1", "click Thumbnail", "frames 20");
+		}
+	}
 }

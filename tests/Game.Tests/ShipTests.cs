@@ -15,10 +15,9 @@ public class ShipTests : GameTest {
 	// Twin Caves (dogfight, white against blue) or Canyon Run (race, one player) from the level selector into the game.
 	void Play(bool race) {
 		if (race) {
-			Run("click SecondPlayerButton", "frames 1", "click Thumbnail", "frames 1", "click Thumbnail", "frames 20");
-		} else {
-			Run("axis HorizontalA -1", "frames 1", "axis HorizontalA 0", "frames 10", "axis ThrustA 1", "frames 1", "axis ThrustA 0", "frames 20");
+			Run("click SecondPlayerButton", "frames 1");
 		}
+		ToLobby(!race);
 		Run("click StartGameButton", "frames 120");
 		Assert.Equal("Game", EngineHost.sceneName);
 	}
