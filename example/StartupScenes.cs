@@ -84,8 +84,18 @@ public static partial class SceneBuilders {
 	static void BuildLogoScreen() {
 		LogoScreen logo = Node("LogoScreen", null).AddComponent<LogoScreen>();
 		GameObject canvas = Node("Canvas", null);
-		Press("PlayButton", canvas).onClick.AddListener(logo.LoadMainMenu);
-		Press("CreditsButton", canvas).onClick.AddListener(logo.LoadCredits);
+		GameObject background = Node("Background", canvas);
+		background.AddComponent<RectTransform>();
+		background.AddComponent<Image>();
+		FitOnScreenGivenAspect fit = background.AddComponent<FitOnScreenGivenAspect>();
+		fit.aspectX = 16;
+		fit.aspectY = 9;
+		ScaleXYTimesNIfLargeScreen buttons = Node("Buttons", canvas).AddComponent<ScaleXYTimesNIfLargeScreen>();
+		buttons.minWidth = 1920;
+		buttons.minHeight = 1080;
+		buttons.scaleFactor = 1.5f;
+		Press("PlayButton", buttons.gameObject).onClick.AddListener(logo.LoadMainMenu);
+		Press("CreditsButton", buttons.gameObject).onClick.AddListener(logo.LoadCredits);
 
 		MessageOfTheDay motd = Node("MessageOfTheDay", canvas).AddComponent<MessageOfTheDay>();
 		motd.textObject = Label("MessageText", motd.gameObject, "");

@@ -90,6 +90,26 @@ public class LevelsTests : GameTest {
 		Assert.True(Shown("LevelName") && !Shown("LevelNameWide"));
 		Assert.False(Program.Find("LeftBar").GetComponent<Image>().enabled);
 		Assert.Equal(0.1f * 720 / 1280 * 720 / 1280, Program.Find("LeftBar").GetComponent<RectTransform>().anchorMax.x, 4);
+
+		// the logo screen: its background fits the screen at 16:9, its buttons grow on a large screen
+		List<string> log = new List<string>();
+		EngineHost.output = log.Add;
+		Run("size 2560 1440");
+		EngineHost.Start(Scenes.Logo);
+		Run("frames 1");
+		Assert.Contains("Scaling up! Screen is: 2560 x 1440", log);
+		Assert.Equal(1.5f, Program.Find("Buttons").transform.localScale.x);
+		Run("size 600 1000", "frames 1");
+		Vector2 size = Program.Find("Background").GetComponent<RectTransform>().sizeDelta;
+		Assert.Equal(620f, size.x);
+		Assert.Equal(620f * 9 / 16, size.y, 2);
+		Run("size 1280 720");
+		EngineHost.Start(Scenes.Logo);
+		Run("frames 1");
+		Assert.Equal(1f, Program.Find("Buttons").transform.localScale.x);
+		size = Program.Find("Background").GetComponent<RectTransform>().sizeDelta;
+		Assert.Equal(1300f, size.x);
+		Assert.Equal(1300f * 9 / 16, size.y, 2);
 	}
 
 	[Fact]
