@@ -29,7 +29,7 @@ public class RaceResultDisplay : MonoBehaviour
 				{
 					text += "  NEW";
 				}
-				if (racePath != null && result.username == racePath.username)
+				if (racePath != null && result.username == racePath.username && result.totalTime.ToString("0.00") == racePath.totalTime.ToString("0.00"))
 				{
 					text += "  (trail)";
 				}

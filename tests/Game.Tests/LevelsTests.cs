@@ -174,12 +174,13 @@ public class LevelsTests : GameTest {
 		GameObject go = new GameObject("Results");
 		go.AddComponent<Text>();
 		RaceResultDisplay display = go.AddComponent<RaceResultDisplay>();
-		RaceResult slow = new RaceResult { username = "Ann", totalTime = 20f };
+		RaceResult slow = new RaceResult { username = "Ann", totalTime = 20.004f };
 		RaceResult fast = new RaceResult { username = "Bo", totalTime = 10f };
-		List<RaceResult> results = new List<RaceResult> { slow, fast };
+		RaceResult slower = new RaceResult { username = "Ann", totalTime = 25f };
+		List<RaceResult> results = new List<RaceResult> { slow, fast, slower };
 		RacePath path = RacePath.FromDictionary(Json.Deserialize("{\"username\":\"Ann\",\"totalTime\":20,\"path\":\"1.2.90.0.3.4.180.50.0\"}") as Dictionary<string, object>);
 		display.ShowRaceResults(results, new List<RaceResult> { fast }, null, path, true, false);
-		Assert.Equal("1. Bo  10.00  NEW\n2. Ann  20.00  (trail)\n", go.GetComponent<Text>().text);
+		Assert.Equal("1. Bo  10.00  NEW\n2. Ann  20.00  (trail)\n3. Ann  25.00\n", go.GetComponent<Text>().text);
 		Assert.Same(results, display.currentResults);
 		Assert.Equal(2, AnalyticsReporter.decodePlayerPath(path.path).Count);
 		display.ShowRaceResults(null, null, null, null, false, false);
