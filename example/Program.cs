@@ -12,7 +12,14 @@ public static class Program {
 		SceneBuilders.RegisterAll();
 		EngineHost.Start("BlackScreen");
 		string line;
-		while (!EngineHost.quitRequested && (line = Console.ReadLine()) != null && Run(line)) {
+		while (!EngineHost.quitRequested && (line = Console.ReadLine()) != null) {
+			try {
+				if (!Run(line)) {
+					break;
+				}
+			} catch (Exception e) {
+				EngineHost.output(e.Message.Replace(Environment.NewLine, " "));
+			}
 		}
 		// As when the window closes: the frame ends with OnApplicationQuit and PlayerPrefs saved.
 		Application.Quit();
@@ -50,7 +57,9 @@ public static class Program {
 			EngineHost.Frame();
 			break;
 		case "axis":
-			EngineHost.SetAxis(arg, Number(rest));
+			// the value is the last word; the name, all before it (e.g. Mouse ScrollWheel)
+			string axis = (arg + " " + rest).Trim();
+			EngineHost.SetAxis(axis.Substring(0, axis.LastIndexOf(' ')), Number(axis.Substring(axis.LastIndexOf(' ') + 1)));
 			break;
 		case "click":
 			Click(Find(arg));
