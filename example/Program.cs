@@ -59,7 +59,8 @@ public static class Program {
 		case "axis":
 			// the value is the last word; the name, all before it (e.g. Mouse ScrollWheel)
 			string axis = (arg + " " + rest).Trim();
-			EngineHost.SetAxis(axis.Substring(0, axis.LastIndexOf(' ')), Number(axis.Substring(axis.LastIndexOf(' ') + 1)));
+			int last = axis.LastIndexOf(' ');
+			EngineHost.SetAxis(axis.Substring(0, last), Number(axis.Substring(last + 1)));
 			break;
 		case "click":
 			Click(Find(arg));
