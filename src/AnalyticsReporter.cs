@@ -371,7 +371,7 @@ public class AnalyticsReporter : MonoBehaviour {
         
         bool first = true;
         // 4 values that make up one path point
-        for (int i = 0; i < racePathSegments.Length - 4; i += 4) {
+        for (int i = 0; i <= racePathSegments.Length - 4; i += 4) {
             decodedXpos += int.Parse(racePathSegments[i]);
             decodedYpos += int.Parse(racePathSegments[i + 1]);
             lastheading = int.Parse(racePathSegments[i + 2]);

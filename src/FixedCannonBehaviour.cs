@@ -50,7 +50,9 @@ public class FixedCannonBehaviour : MonoBehaviour {
 				if (!foundRequiredOffset) {
 					FindRequiredOffset ();
 				}
-				ShotManager.instance.ShootFrom (ShotType.FixedCannonShot, shotPos, angleInDegrees, shotSpeed, Vector2.zero);
+				if (gameObject.activeSelf) {
+					ShotManager.instance.ShootFrom (ShotType.FixedCannonShot, shotPos, angleInDegrees, shotSpeed, Vector2.zero);
+				}
 			}
 			
 			if (PixelLevel.instance.CheckCollision (transform.position.x, transform.position.y, false) == 0) {

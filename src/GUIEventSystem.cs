@@ -15,7 +15,7 @@ public class GUIEventSystem : TouchFriendlyEventSystem {
 	
 	void Update () {
 
-		if (Input.GetKeyDown (KeyCode.Tab)) {
+		if (Input.GetKeyDown (KeyCode.Tab) && eventSystem.currentSelectedGameObject != null && eventSystem.currentSelectedGameObject.GetComponent<Selectable> () != null) {
 			UnityEngine.UI.Selectable selectable  = eventSystem.currentSelectedGameObject.GetComponent<Selectable> ().FindSelectableOnDown ();
 			if (selectable != null) {
 				SetFocus (selectable);

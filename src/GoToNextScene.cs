@@ -19,5 +19,6 @@ public class GoToNextScene : MonoBehaviour {
 			Screen.SetResolution (maxAllowed.width, maxAllowed.height, Screen.fullScreen);
 		}
 		SceneManager.LoadSceneAsync ("WarningIfOldVersion");
+		enabled = false;
 	}
 }

@@ -128,7 +128,7 @@ public class LevelDisplayArea : MonoBehaviour {
 	}
 
 
-	public void FixedUpdate () {
+	public void Update () {
 		if (GlobalModel.getInstance ().menuModel.screen == MenuModel.Screen.LevelSelector) {
 			transform.position = Vector3.Lerp (transform.position, new Vector3 (0.0f, targetY, 0.0f), 0.1f);
 

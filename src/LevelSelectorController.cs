@@ -46,10 +46,10 @@ public class LevelSelectorController
     public void LoadLevelCompleted(LevelAssetModel level)
     {
         Debug.Log("Loaded levelId: " + level.info.levelId);
-		menu.loadedLevel = level;
         Debug.Log("Level author is: " + level.GetLevelAuthor());
 
 		if (menu.selectedLevel.levelId.Equals(level.info.levelId)) {
+			menu.loadedLevel = level;
 			menu.clients ["me"].levelLoaded = true;
 			if (menu.networkSession != null) {
 				networkService.SendLevelLoaded (level);
@@ -63,6 +63,7 @@ public class LevelSelectorController
 
             if (!menu.clients.ContainsKey(clientId)) {
                 Debug.LogError("Got RemoteLoadLevelCompleted for clientId '" + clientId + "' and level '" + levelId + "' but cannot find client in client list");
+                return;
             }
 
 			menu.clients[clientId].levelLoaded = true;

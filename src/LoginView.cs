@@ -98,7 +98,7 @@ public class LoginView : MonoBehaviour {
     /// <summary>
     /// Called once per frame in this screen
     /// </summary>
-    void FixedUpdate() {
+    void LateUpdate() {
         if (GlobalModel.getInstance().menuModel.screen == MenuModel.Screen.Login) {
             if (Input.GetButtonDown("ImmediatePlay")) {
                 PlayOfflineInternal(true);

@@ -17,7 +17,7 @@ public class LogoScreen : MonoBehaviour {
     /// <summary>
     /// Called once per frame in this screen
     /// </summary>
-    void FixedUpdate() {
+    void LateUpdate() {
         if (Input.GetButtonDown("ImmediatePlay")) {
             LoadMainMenu();
         }

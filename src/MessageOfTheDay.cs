@@ -49,7 +49,7 @@ public class MessageOfTheDay : MonoBehaviour {
     // Update is called once per frame
     void Update() {
         if (messageOfTheDay != null && messageOfTheDay.ContainsKey("loaded")) {
-            if (!alreadyUpdatedFromWeb && !alreadyUpdatedFromLocal) {
+            if (!alreadyUpdatedFromWeb) {
                 alreadyUpdatedFromWeb = true; // Don't update again
                 List<object> list = messageOfTheDay["messageoftheday"] as List<object>;
                 string text = " ";

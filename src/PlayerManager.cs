@@ -57,7 +57,7 @@ public class PlayerManager : MonoBehaviour
         }
     }
 
-    void FixedUpdate()
+    void Update()
     {
         if (Input.GetKeyUp(KeyCode.Escape))
         {

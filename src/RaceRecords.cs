@@ -39,6 +39,8 @@ public class RaceRecords : MonoBehaviour
 
 	public static void SetRacePathVisualisationEnabled (bool newState) {
 		enableRacePathVisualisation = newState;
+		needsInitializationFromPreferences = false;
+		PlayerPrefs.SetString (PlayerPrefsKeys.EnableRacePathDisplay, newState.ToString ());
 	}
 
 	public static RacePath GetRacePath ( string levelId ) {
@@ -68,7 +70,9 @@ public class RaceRecords : MonoBehaviour
 
 	private static RaceResult GetBestResultInList (List<RaceResult> list) {
 		List<RaceResult> records = new List<RaceResult>();
-		records.AddRange(list);
+		if (list != null) {
+			records.AddRange(list);
+		}
 		RaceResult.Sort(records);
 		if ( records.Count > 0) {
 			return records[0];

@@ -61,7 +61,7 @@ public class RaceResult
 	public static void Sort ( List< RaceResult > results ) {
 		results.Sort ( delegate (RaceResult x, RaceResult y)
 		              {
-			return (int) (1000d*(x.totalTime- y.totalTime));
+			return x.totalTime.CompareTo (y.totalTime);
 		});
 	}
 

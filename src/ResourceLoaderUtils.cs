@@ -178,6 +178,9 @@ public class ResourceLoaderUtils : MonoBehaviour
 				// Wait for download to complete
 				yield return loadedResource;
 				
+				if (loadedResource.error != null) {
+					yield break;
+				}
 				loadedTexture = loadedResource.texture;
 				
 				if (alreadyLoadedTextures.Count > 25)

@@ -26,6 +26,7 @@ public class EngineTests {
 			Assert.Equal("ann", again.username);
 			Assert.Equal(42.5f, again.totalTime);
 			Assert.Equal(new[] { 20f, 22.5f }, again.lapTimes);
+			Assert.Null(RaceRecords.GetLevelWorldRecord("level-8", true));
 		} finally {
 			cache.SetValue(null, null);
 			PlayerPrefs.path = null;

@@ -36,6 +36,14 @@ public class NetworkServiceTests : GameTest {
 		Assert.False(menu.clients["remote"].levelLoaded);
 		Service().RpcLevelLoaded("remote", "GRTwinCaves");
 		Assert.True(menu.clients["remote"].levelLoaded);
+		Service().RpcLevelLoaded("gone", "GRTwinCaves");
+
+		// A load that completes after another level was selected does not replace it.
+		LevelAssetModel twinCaves = menu.loadedLevel;
+		Service().RpcLevelSelected("DECanyonRun");
+		EngineHost.Frames(10);
+		MenuSingleton.instance.levelSelectorController.LoadLevelCompleted(twinCaves);
+		Assert.Equal("DECanyonRun", menu.loadedLevel.info.levelId);
 	}
 
 	[Fact]

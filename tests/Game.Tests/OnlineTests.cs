@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -56,6 +57,9 @@ public class OnlineTests : GameTest {
 		Assert.Equal("pilot", Text("FirstPlayerLabel"));
 		Assert.Equal("Logout", Text("LoginLogoutText"));
 		Assert.Equal(2, ResourceLoaderUtils.ListAvailableLevelId().Count);
+		IEnumerator missingImage = ResourceLoaderUtils.LoadImageFromFileOrByHttp("GRNoSuchLevel", "_destructible", "https://account.levelhub.example/leveldata/", pixels => Assert.Fail("a failed download gave an image"));
+		while (missingImage.MoveNext()) {
+		}
 		Run("click LoginLogoutButton", "frames 1");
 		Assert.Equal(MenuModel.Screen.Login, menu.screen);
 		Assert.True(Program.Find("LoginPanel").activeSelf);
