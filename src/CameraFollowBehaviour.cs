@@ -243,7 +243,7 @@ public class CameraFollowBehaviour : MonoBehaviour {
 				
 			float applySpeed = 1.0f/60.0f;
 			
-			float applyPower = Mathf.Pow ( 0.98f, Time.deltaTime/applySpeed);
+			float applyPower = Mathf.Pow ( GameConstants.CAMERA_SLUGGINESS_FACTOR, Time.deltaTime/applySpeed);
 			
 			gameObject.transform.position = new Vector3 ( Mathf.Clamp(gameObject.transform.position.x * applyPower + (1-applyPower) * playerX, cameraMinX, cameraMaxX),
 			                                              Mathf.Clamp(gameObject.transform.position.y * applyPower + (1-applyPower) * playerY, cameraMinY + GetComponent<Camera>().orthographicSize/2 + 30, cameraMaxY - GetComponent<Camera>().orthographicSize/2 - 30),

@@ -25,7 +25,7 @@ public class EngineSmokeBehaviour : MonoBehaviour {
 		if ( rotation ) {
 			gameObject.transform.rotation = Quaternion.Euler(0,0,(Time.time-startLife)*30);
 		}
-		if ( PixelLevel.instance.CheckCollision( transform.position.x, transform.position.y, false ) != 0) {
+		if ( PixelLevel.instance.CheckCollision( transform.position.x, transform.position.y, false ) != CollisionType.NO_COLLISION) {
 			Destroy(gameObject);
 		}
 	}

@@ -22,7 +22,7 @@ public class FixedCannonBehaviour : MonoBehaviour {
 		foundRequiredOffset = true;
 		int distance = 8;
 		int distance2 = 8;
-		while (PixelLevel.instance.CheckCollision(gameObject.transform.position.x + distance * xdir, gameObject.transform.position.y + distance2 * ydir, false) == 0) {
+		while (PixelLevel.instance.CheckCollision(gameObject.transform.position.x + distance * xdir, gameObject.transform.position.y + distance2 * ydir, false) == CollisionType.NO_COLLISION) {
 			distance--;
 			distance2--;
 		}
@@ -55,7 +55,7 @@ public class FixedCannonBehaviour : MonoBehaviour {
 				}
 			}
 			
-			if (PixelLevel.instance.CheckCollision (transform.position.x, transform.position.y, false) == 0) {
+			if (PixelLevel.instance.CheckCollision (transform.position.x, transform.position.y, false) == CollisionType.NO_COLLISION) {
 				Debug.Log ("Destroying cannon");
 				cannonAlive = false;
 				Destroy (gameObject);

@@ -82,7 +82,7 @@ public class LevelManager : MonoBehaviour
 
         if (GlobalModel.getInstance().currentGame.networked)
         {
-            playerObject = Network.Instantiate(chosenPrefab, startingPosition, Quaternion.identity, 0) as GameObject;
+            playerObject = Network.Instantiate(chosenPrefab, startingPosition, Quaternion.identity, GameConstants.NETWORK_GROUP_INGAME) as GameObject;
         }
         else
         {
@@ -225,7 +225,7 @@ public class LevelManager : MonoBehaviour
         Vector3 size = new Vector3(Mathf.Max(Mathf.Abs(gateApos.y - gateBpos.y), Mathf.Abs(gateApos.x - gateBpos.x)),
                         16, 1);
         obj.transform.localScale = size;
-        obj.transform.localRotation = Quaternion.Euler(0, 0, 57.29578f * Mathf.Atan2(gateApos.y - gateBpos.y, gateApos.x - gateBpos.x));
+        obj.transform.localRotation = Quaternion.Euler(0, 0, Mathf.Rad2Deg * Mathf.Atan2(gateApos.y - gateBpos.y, gateApos.x - gateBpos.x));
 
         RaceGateBehaviour gb = obj.GetComponent<RaceGateBehaviour>();
         gb.raceGateNumber = raceGateNumber;
@@ -246,7 +246,7 @@ public class LevelManager : MonoBehaviour
         else if (GlobalModel.getInstance().currentGame.server)
         {
             Debug.Log("Going to create NETWORKED powerup, random=" + Random.value);
-            powerupObj = Network.Instantiate(powerupPrefab, ConvertGF2PositionToGF20World(x0, y0 + -3), Quaternion.identity, 0) as GameObject;
+            powerupObj = Network.Instantiate(powerupPrefab, ConvertGF2PositionToGF20World(x0, y0 + -3), Quaternion.identity, GameConstants.NETWORK_GROUP_INGAME) as GameObject;
             powerupObj.SetActive(true);
             Debug.Log("Creating NETWORKED powerup with network view ID " + powerupObj.GetComponent<NetworkView>().viewID + " random=" + Random.value);
         }
@@ -290,7 +290,7 @@ public class LevelManager : MonoBehaviour
         else if (GlobalModel.getInstance().currentGame.server)
         {
             cannonObj = Network.Instantiate(targetingCannonPrefab, cannonPosition,
-                                Quaternion.identity, 0) as GameObject;
+                                Quaternion.identity, GameConstants.NETWORK_GROUP_INGAME) as GameObject;
         }
 
         if (cannonObj != null)

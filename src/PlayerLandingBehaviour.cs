@@ -37,8 +37,8 @@ public class PlayerLandingBehaviour : MonoBehaviour
         Rigidbody2D rigidBody = GetComponent<Rigidbody2D>();
         EngineUtil.NormalizeRotation(rigidBody);
 
-        float degreesInRadiansCounterClockwise = PlatformUtil.IsMobile() ? 340 : 345;
-        float degreesInRadiansClockwise = PlatformUtil.IsMobile() ? 20 : 15;
+        float degreesInRadiansCounterClockwise = PlatformUtil.IsMobile() ? GameConstants.LANDING_ANGLE_LIMIT1_MOBILE : GameConstants.LANDING_ANGLE_LIMIT1;
+        float degreesInRadiansClockwise = PlatformUtil.IsMobile() ? GameConstants.LANDING_ANGLE_LIMIT2_MOBILE : GameConstants.LANDING_ANGLE_LIMIT2;
 
         //
         // If the ship is close to upright, we may be landing
@@ -48,7 +48,7 @@ public class PlayerLandingBehaviour : MonoBehaviour
             //
             // If velocity.y <= 0, we are on the way towards ground, currently landing, else skip.
             //
-            if (rigidBody.velocity.y <= 0.001f)
+            if (rigidBody.velocity.y <= GameConstants.LANDING_SPEED_EPSILON)
             {
                 bool leftSensorCollides = PixelLevel.instance.CheckCollision(leftLandingSensor.transform.position.x, leftLandingSensor.transform.position.y, false) != CollisionType.NO_COLLISION;
                 bool rightSensorCollides = PixelLevel.instance.CheckCollision(rightLandingSensor.transform.position.x, rightLandingSensor.transform.position.y, false) != CollisionType.NO_COLLISION;
@@ -56,7 +56,7 @@ public class PlayerLandingBehaviour : MonoBehaviour
                 if (leftSensorCollides && rightSensorCollides)
                 {
                     // If speed is low, consider this a landing!
-                    if (rigidBody.velocity.magnitude < 15.0f)
+                    if (rigidBody.velocity.magnitude < GameConstants.MAX_VELOCITY_TO_LAND)
                     {
                         isLanded = true;
                         rigidBody.velocity = Vector2.zero;
@@ -79,7 +79,7 @@ public class PlayerLandingBehaviour : MonoBehaviour
                     else
                     {
                         // If speed is above threshold, bounce off the ground
-                        rigidBody.velocity = new Vector2(0.4f * rigidBody.velocity.x, -0.4f * rigidBody.velocity.y);
+                        rigidBody.velocity = new Vector2(GameConstants.LANDING_BOUNCE_FACTOR * rigidBody.velocity.x, -GameConstants.LANDING_BOUNCE_FACTOR * rigidBody.velocity.y);
                         rigidBody.rotation = 0.0f;
                     }
                 }

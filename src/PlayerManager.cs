@@ -100,7 +100,7 @@ public class PlayerManager : MonoBehaviour
         bool hasEnoughLives = CheckAndDecrementRemainingLives(playerInfo);
         if (hasEnoughLives && playerInfo.local)
         {
-            StartCoroutine(WaitAndRevive(2.0f, playerInfo));
+            StartCoroutine(WaitAndRevive(GameConstants.PLAYER_RESPAWN_DELAY, playerInfo));
         }
 
         //

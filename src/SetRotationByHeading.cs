@@ -12,7 +12,7 @@ public class SetRotationByHeading : MonoBehaviour
         if (rigidBody != null)
         {
             // Always show direction of movement, independent of how the actual physics object rotates!
-            transform.rotation = Quaternion.Euler(0, 0, 90.0f + 57.29578f * Mathf.Atan2(rigidBody.velocity.y, rigidBody.velocity.x));
+            transform.rotation = Quaternion.Euler(0, 0, 90.0f + Mathf.Rad2Deg * Mathf.Atan2(rigidBody.velocity.y, rigidBody.velocity.x));
         }
 	}
 }

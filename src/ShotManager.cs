@@ -58,7 +58,7 @@ public class ShotManager : MonoBehaviour
             {
                 ship.TakeDamage(Damage(shot.type));
             }
-            else if (PixelLevel.instance.CheckCollision(shot.position.x, shot.position.y, false) != 0)
+            else if (PixelLevel.instance.CheckCollision(shot.position.x, shot.position.y, false) != CollisionType.NO_COLLISION)
             {
                 int removed = PixelLevel.instance.RemoveDestructibleAround(shot.position, IsExplosive(shot.type) ? EXPLOSION_CRATER_RADIUS : CRATER_RADIUS);
                 if (removed > 0)
