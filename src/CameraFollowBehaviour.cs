@@ -77,7 +77,7 @@ public class CameraFollowBehaviour : MonoBehaviour {
 		if (!this.spy) {
 				if (playerToFollow != null) {
 					float speed = 0.05f;
-					this.shieldPercent = Mathf.Lerp (this.shieldPercent, (float)playerToFollow.GetShieldPercent (), speed);
+					this.shieldPercent = Mathf.Lerp (this.shieldPercent, playerToFollow.GetShieldPercent (), speed);
 				} else {
 					this.shieldPercent = 0f;
 				}
@@ -100,7 +100,7 @@ public class CameraFollowBehaviour : MonoBehaviour {
 		float angleToSeekTo = 0;
 		
 		if (playerToFollow != null) {
-			int selectedWeapon = (int)playerToFollow.GetWeaponChoice ();
+			int selectedWeapon = playerToFollow.GetWeaponChoice ();
 			for (int i = 0; i < availableWeapons.Length; i++) {
 				if (availableWeapons [i] == selectedWeapon) {
 					angleToSeekTo = 2.0f * Mathf.PI * (i / (float)availableWeapons.Length);

@@ -55,7 +55,7 @@ public class LevelDisplayArea : MonoBehaviour {
         float startingY = -levelRowSpacing * 20;
         float currentY = startingY - levelRowSpacing * ((listOfFilters.Count - 1) / 2.0f);
         foreach (LevelFilter lf in listOfFilters) {
-                var levelRow = (GameObject)Instantiate (levelRowPrefab, Vector3.zero, Quaternion.identity);
+                var levelRow = Instantiate (levelRowPrefab, Vector3.zero, Quaternion.identity);
                 levelRow.name = lf.name;
                 levelRow.transform.SetParent (this.transform);
                 levelRow.transform.position = new Vector3 (0.0f, currentY, 0.0f);

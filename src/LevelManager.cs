@@ -86,7 +86,7 @@ public class LevelManager : MonoBehaviour
         }
         else
         {
-            playerObject = (GameObject)GameObject.Instantiate(chosenPrefab, startingPosition, Quaternion.identity);
+            playerObject = GameObject.Instantiate(chosenPrefab, startingPosition, Quaternion.identity);
         }
 
 
@@ -220,7 +220,7 @@ public class LevelManager : MonoBehaviour
 
     void CreateRaceGate(Vector2 gateApos, Vector2 gateBpos, int raceGateNumber)
     {
-        GameObject obj = (GameObject)GameObject.Instantiate(
+        GameObject obj = GameObject.Instantiate(
                 raceGatePrefab, (gateApos + gateBpos) / 2, Quaternion.identity);
         Vector3 size = new Vector3(Mathf.Max(Mathf.Abs(gateApos.y - gateBpos.y), Mathf.Abs(gateApos.x - gateBpos.x)),
                         16, 1);
@@ -240,7 +240,7 @@ public class LevelManager : MonoBehaviour
         GameObject powerupObj = null;
         if (!GlobalModel.getInstance().currentGame.networked)
         {
-            powerupObj = (GameObject)GameObject.Instantiate(powerupPrefab, ConvertGF2PositionToGF20World(x0, y0 + -3), Quaternion.identity);
+            powerupObj = GameObject.Instantiate(powerupPrefab, ConvertGF2PositionToGF20World(x0, y0 + -3), Quaternion.identity);
             Debug.Log("Creating LOCAL powerup");
         }
         else if (GlobalModel.getInstance().currentGame.server)
@@ -284,7 +284,7 @@ public class LevelManager : MonoBehaviour
         GameObject cannonObj = null;
         if (!GlobalModel.getInstance().currentGame.networked)
         {
-            cannonObj = (GameObject)GameObject.Instantiate(targetingCannonPrefab, cannonPosition,
+            cannonObj = GameObject.Instantiate(targetingCannonPrefab, cannonPosition,
                                             Quaternion.identity);
         }
         else if (GlobalModel.getInstance().currentGame.server)
@@ -329,7 +329,7 @@ public class LevelManager : MonoBehaviour
         long ydir = (long)lvlObjDict["ydir"];
         Vector2 bothArea = ConvertGF2PositionToGF20World((long)lvlObjDict["x"], (long)lvlObjDict["y"]);
 
-        GameObject gravityArea = (GameObject)GameObject.Instantiate(magnetArea, bothArea, Quaternion.identity);
+        GameObject gravityArea = GameObject.Instantiate(magnetArea, bothArea, Quaternion.identity);
         if (xdir > 0)
         {
             gravityArea.transform.rotation = Quaternion.Euler(0, 0, 180);
@@ -344,7 +344,7 @@ public class LevelManager : MonoBehaviour
         long ydir = (long)lvlObjDict["ydir"];
         Vector2 pos = ConvertGF2PositionToGF20World((long)lvlObjDict["x"], (long)lvlObjDict["y"]);
 
-        GameObject obj = (GameObject)GameObject.Instantiate(
+        GameObject obj = GameObject.Instantiate(
                 fixedCannonPrefab, pos, Quaternion.identity);
 
         FixedCannonBehaviour cannonBehaviour = obj.GetComponent<FixedCannonBehaviour>();

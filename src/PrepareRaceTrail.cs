@@ -80,7 +80,7 @@ public class PrepareRaceTrail : MonoBehaviour
                             float distance = (lineRenderer.GetPosition(iPos) - lineRenderer.GetPosition(iPos - 1)).magnitude;
                             accDistance += distance;
                         }
-                        float partInTotalTimeOfRace = (float)iPos / (float)NR_OF_POSITIONS_PER_LINE_SEGMENT;
+                        float partInTotalTimeOfRace = (float)iPos / NR_OF_POSITIONS_PER_LINE_SEGMENT;
                         partInToTrack.Add(partInTotalTimeOfRace);
                         lengthOfTrack.Add(accDistance / totalDistance);
                     }

@@ -182,7 +182,7 @@ public class RaceRecords : MonoBehaviour
 
 	private static Dictionary<string, RaceResult> LoadLocalRaceRecords ()
 	{
-		string jsonString = (string) PlayerPrefs.GetString (PlayerPrefsKeys.LocalRaceRecords);
+		string jsonString = PlayerPrefs.GetString (PlayerPrefsKeys.LocalRaceRecords);
 		Dictionary<string, RaceResult> records = new Dictionary<string, RaceResult> ();
 		if (jsonString == null || jsonString.Length == 0)
 		{

@@ -20,12 +20,12 @@ public class RaceResult
 			laps.Add(lap);
 		}
 		
-		races ["fuel"] = (System.Object)fuel;
-		races ["livesLost"] = (System.Object)livesLost;
-		races ["totalTime"] = (System.Object)totalTime;
-		races ["lapTimes"] = (System.Object)lapTimes;
-		races ["username"] = (System.Object)username;
-		races ["gameVersion"] = (System.Object)(gameVersion != null ? gameVersion : GameConstants.GetVersionNumber() );
+		races ["fuel"] = fuel;
+		races ["livesLost"] = livesLost;
+		races ["totalTime"] = totalTime;
+		races ["lapTimes"] = lapTimes;
+		races ["username"] = username;
+		races ["gameVersion"] = gameVersion != null ? gameVersion : GameConstants.GetVersionNumber();
 		return races;
 	}
 

@@ -6,7 +6,7 @@ public class WidescreenHandler : ResizeAware {
 	public float size;
 	
 	override public void OnResize() {
-		float ratio = (float)Screen.width / (float)Screen.height;
+		float ratio = (float)Screen.width / Screen.height;
 		float s = size * ratio * ratio;
 		
 		if (left) {
