@@ -18,8 +18,8 @@ namespace Unity.IO.Compression {
 				// freeBytes may be 0, but that's OK because the while loop later on
 				// will keep flushing the buffer until this header block is written.
 				count  = Math.Min(input.Count, output.FreeBytes - PaddingSize - output.BitsInBuffer);
-				if( count > 65531 ){
-					count = 65531; // This limit comes from GZip's limit. This shouldn't be too stringent for Deflate.
+				if( count > MaxUncompressedBlockSize - PaddingSize ){
+					count = MaxUncompressedBlockSize - PaddingSize; // This limit comes from GZip's limit. This shouldn't be too stringent for Deflate.
 				}
 			}
 			
