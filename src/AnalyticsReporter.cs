@@ -301,7 +301,6 @@ public class AnalyticsReporter : MonoBehaviour {
             int lastXpos = 0;
             int lastYpos = 0;
             long lastTime = 0;
-            int lastHeading = 0;
 
             System.Text.StringBuilder racePathData = new System.Text.StringBuilder();
             
@@ -321,7 +320,6 @@ public class AnalyticsReporter : MonoBehaviour {
                         racePathData.Append(valueSeparator + (time - lastTime));
                         lastXpos = xpos;
                         lastYpos = ypos;
-                        lastHeading = heading;
                         lastTime = time;
                     }
                 }
@@ -553,7 +551,6 @@ public class AnalyticsReporter : MonoBehaviour {
         }
         
         if (allowedToReport == AllowedToReport.Yes || GlobalModel.getInstance().menuModel.online) {
-            float timeBeforeRequest = Time.time;
             WWW www = new WWW("https://account.example/api/racepaths/", form);
             yield return www;
             if (www.error != null) {
@@ -641,7 +638,6 @@ public class AnalyticsReporter : MonoBehaviour {
 			wwwForm.AddField("access_token", accessToken);
 		}
 		
-		float timeBeforeRequest = Time.time;
 		WWW www = new WWW("https://account.example/api/events", wwwForm);
 		yield return www;
 		if (www.error != null) {

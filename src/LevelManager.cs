@@ -143,13 +143,12 @@ public class LevelManager : MonoBehaviour
         float waterYStart = ConvertGF2PositionToGF20World(0, (long)water["start"]).y;
         float waterYEnd = ConvertGF2PositionToGF20World(0, (long)water["end"]).y;
 
-        var waterLevelSpeedObj = water["speed"];
-        double waterLevelSpeed = MiniJsonHelper.ReadObjectToFloat(waterLevelSpeedObj);
+        float waterLevelSpeed = MiniJsonHelper.ReadObjectToFloat(water["speed"]);
 
         WaterLevelBehaviour wlb = waterQuad.GetComponent<WaterLevelBehaviour>();
         wlb.waterLevelStart = waterYStart;
         wlb.waterLevelEnd = waterYEnd;
-        wlb.waterLevelSpeed = (float) waterLevelSpeed;
+        wlb.waterLevelSpeed = waterLevelSpeed;
 
         // Cannons, movement areas, raceGates
         var levelObjectList = model.levelData["objects"] as List<object>;

@@ -218,8 +218,7 @@ public class LobbyView : MonoBehaviour
                 Text nameText = newButton.transform.GetChild(0).gameObject.GetComponent<Text>();
                 nameText.text = player.nickname;
 
-                UserModel capturedUserModelIsNecessary = player;
-                newButton.onClick.AddListener(delegate { MenuSingleton.instance.lobbyController.ChangePlayerTeam(capturedUserModelIsNecessary, 1 - capturedUserModelIsNecessary.team); });
+                newButton.onClick.AddListener(delegate { MenuSingleton.instance.lobbyController.ChangePlayerTeam(player, 1 - player.team); });
 
                 if (menu.networkSession != null && menu.networkSession.isServer && !player.IsLocal())
                 {
@@ -328,7 +327,6 @@ public class LobbyView : MonoBehaviour
 
 	public void GameModeSelected(GameObject button)
 	{
-        MenuModel menu = GlobalModel.getInstance().menuModel;
         GameMode gameMode = (GameMode) Enum.Parse(typeof(GameMode), button.name);
 		MenuSingleton.instance.lobbyController.SetGameMode(gameMode);
 	}

@@ -97,7 +97,6 @@ public class PrepareRaceTrail : MonoBehaviour
             RaceRecords.IsRacePathVisualisationEnabled()
             )
         {
-            LineRenderer lineRendererOfTrail = gameObject.GetComponent<LineRenderer>();
             float totalTimeSinceStart = Time.time - timeOfRaceStart;
             float factorDone = totalTimeSinceStart / totalTimeOfRecordedRace;
 

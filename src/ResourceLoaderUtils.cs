@@ -148,9 +148,7 @@ public class ResourceLoaderUtils : MonoBehaviour
 	}
 	
 	public static IEnumerator LoadImageFromFileOrByHttp(string levelIdentifier, string levelIdSuffix, string baseurl, Action<Color[]> invokeWhenDone) {
-		String fullUrl = null;
-		
-		fullUrl = baseurl + levelIdentifier + levelIdSuffix + ".png";
+		String fullUrl = baseurl + levelIdentifier + levelIdSuffix + ".png";
 		
 		if (alreadyLoadedTextures.ContainsKey(fullUrl))
 		{
