@@ -267,18 +267,18 @@ public class AnalyticsReporter : MonoBehaviour {
         }
     }
     
-    private static Dictionary<string, List<LevelPosition>> playerNrToPath = new Dictionary<string, List<LevelPosition>>();
+    private static Dictionary<string, List<LevelPosition>> userIdToPath = new Dictionary<string, List<LevelPosition>>();
     public static void AddPlayerPosition(string userId, float x, float y, float heading, 
         float time) {
-        if (!playerNrToPath.ContainsKey(userId)) {
-            playerNrToPath[userId] = new List<LevelPosition>(6000);
+        if (!userIdToPath.ContainsKey(userId)) {
+            userIdToPath[userId] = new List<LevelPosition>(6000);
         }
         
-        playerNrToPath[userId].Add(new LevelPosition(x, y, heading, time));
+        userIdToPath[userId].Add(new LevelPosition(x, y, heading, time));
     }
     
     public static void ResetPlayerPositions() {
-        playerNrToPath.Clear();
+        userIdToPath.Clear();
     }
     
     public static void ReportRacePlayerPath(string levelId, bool wasRecord, RaceResult levelRaceTime) {
@@ -290,7 +290,7 @@ public class AnalyticsReporter : MonoBehaviour {
         
         string racePathForFirstUser = null;
         string valueSeparator = ".";
-        foreach (string userId in playerNrToPath.Keys) {
+        foreach (string userId in userIdToPath.Keys) {
             string username = GlobalModel.getInstance().currentGame.players[userId].nickname;
             if (!levelRaceTime.username.Equals(username)) {
                 continue;
@@ -305,7 +305,7 @@ public class AnalyticsReporter : MonoBehaviour {
             System.Text.StringBuilder racePathData = new System.Text.StringBuilder();
             
             
-            foreach (LevelPosition levelPos in playerNrToPath[userId]) {
+            foreach (LevelPosition levelPos in userIdToPath[userId]) {
                 // one int for x and y position at least every 0.05 seconds
                 int xpos = Mathf.RoundToInt(levelPos.xpos);
                 int ypos = Mathf.RoundToInt(levelPos.ypos);

@@ -260,17 +260,17 @@ public class LevelManager : MonoBehaviour
 
     void CreateLandingPlatform(Dictionary<string, object> lvlObjDict)
     {
-        long xdir = (long)lvlObjDict["x"];
-        long ydir = (long)lvlObjDict["y"];
+        long x0 = (long)lvlObjDict["x"];
+        long y0 = (long)lvlObjDict["y"];
         long size = (long)lvlObjDict["size"];
 
         LandingPlatform plat = new LandingPlatform();
         plat.size = size;
-        plat.xpos = xdir;
-        plat.ypos = ydir;
+        plat.xpos = x0;
+        plat.ypos = y0;
         landingPlatforms.Add(plat);
 
-        Debug.Log("Created platform " + xdir + " " + ydir + " " + size);
+        Debug.Log("Created platform " + x0 + " " + y0 + " " + size);
     }
 
     void CreateTargetingCannon(Dictionary<string, object> lvlObjDict)
@@ -326,15 +326,15 @@ public class LevelManager : MonoBehaviour
     {
         long xdir = (long)lvlObjDict["xdir"];
         long ydir = (long)lvlObjDict["ydir"];
-        Vector2 bothArea = ConvertGF2PositionToGF20World((long)lvlObjDict["x"], (long)lvlObjDict["y"]);
+        Vector2 pos = ConvertGF2PositionToGF20World((long)lvlObjDict["x"], (long)lvlObjDict["y"]);
 
-        GameObject gravityArea = GameObject.Instantiate(magnetArea, bothArea, Quaternion.identity);
+        GameObject gravityArea = GameObject.Instantiate(magnetArea, pos, Quaternion.identity);
         if (xdir > 0)
         {
             gravityArea.transform.rotation = Quaternion.Euler(0, 0, 180);
         }
 
-        Debug.Log("Created magnet " + xdir + " " + ydir + bothArea);
+        Debug.Log("Created magnet " + xdir + " " + ydir + pos);
     }
 
     void CreateFixedCannon(Dictionary<string, object> lvlObjDict)

@@ -307,16 +307,16 @@ public class LoginView : MonoBehaviour {
     }
 
     public void OnCreateAccountInGameClicked() {
-        string str1 = emailField.text.Trim();
-        string str2 = emailOrUsernameField.text.Trim();
-        if (str1.Length == 0 || str2.Length == 0) {
+        string emailFieldText = emailField.text.Trim();
+        string emailOrUsernameFieldText = emailOrUsernameField.text.Trim();
+        if (emailFieldText.Length == 0 || emailOrUsernameFieldText.Length == 0) {
             error.text = "Enter both username and email";
             return;
         }
-        if (IsEmail(str1) && !IsEmail(str2)) {
-            StartCoroutine(CreateAccountInGame(str1, str2));
-        } else if (!IsEmail(str1) && IsEmail(str2)) {
-            StartCoroutine(CreateAccountInGame(str2, str1));
+        if (IsEmail(emailFieldText) && !IsEmail(emailOrUsernameFieldText)) {
+            StartCoroutine(CreateAccountInGame(emailFieldText, emailOrUsernameFieldText));
+        } else if (!IsEmail(emailFieldText) && IsEmail(emailOrUsernameFieldText)) {
+            StartCoroutine(CreateAccountInGame(emailOrUsernameFieldText, emailFieldText));
         } else {
             error.text = "Enter both username and email";
             return;
@@ -388,16 +388,16 @@ public class LoginView : MonoBehaviour {
     /// </summary>
     IEnumerator Login(string email, string passwordInputbox, bool usingRememberMeToken) {
         WWWForm form = new WWWForm();
-        string email2 = email.Trim();
+        string username = email.Trim();
         string password = passwordInputbox.Trim();
-        form.AddField("username", email2);
+        form.AddField("username", username);
         form.AddField("password", password);
         if (usingRememberMeToken) {
             form.AddField("type", "rememberMe");
         } else {
             form.AddField("device_id", DeviceId.Get());
         }
-        return CallServer(email2, form, "authenticate", "Login", OnLoginResponse);
+        return CallServer(username, form, "authenticate", "Login", OnLoginResponse);
     }
 
     #endregion

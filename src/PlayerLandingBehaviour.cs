@@ -37,13 +37,13 @@ public class PlayerLandingBehaviour : MonoBehaviour
         Rigidbody2D rigidBody = GetComponent<Rigidbody2D>();
         EngineUtil.NormalizeRotation(rigidBody);
 
-        float degreesInRadiansCounterClockwise = PlatformUtil.IsMobile() ? GameConstants.LANDING_ANGLE_LIMIT1_MOBILE : GameConstants.LANDING_ANGLE_LIMIT1;
-        float degreesInRadiansClockwise = PlatformUtil.IsMobile() ? GameConstants.LANDING_ANGLE_LIMIT2_MOBILE : GameConstants.LANDING_ANGLE_LIMIT2;
+        float degreesCounterClockwise = PlatformUtil.IsMobile() ? GameConstants.LANDING_ANGLE_LIMIT1_MOBILE : GameConstants.LANDING_ANGLE_LIMIT1;
+        float degreesClockwise = PlatformUtil.IsMobile() ? GameConstants.LANDING_ANGLE_LIMIT2_MOBILE : GameConstants.LANDING_ANGLE_LIMIT2;
 
         //
         // If the ship is close to upright, we may be landing
         //
-        if ((rigidBody.rotation > degreesInRadiansCounterClockwise) || (rigidBody.rotation < degreesInRadiansClockwise))
+        if ((rigidBody.rotation > degreesCounterClockwise) || (rigidBody.rotation < degreesClockwise))
         {
             //
             // If velocity.y <= 0, we are on the way towards ground, currently landing, else skip.
@@ -61,11 +61,11 @@ public class PlayerLandingBehaviour : MonoBehaviour
                         isLanded = true;
                         rigidBody.velocity = Vector2.zero;
                         EngineUtil.NormalizeRotation(rigidBody);
-                        if (rigidBody.rotation > degreesInRadiansCounterClockwise)
+                        if (rigidBody.rotation > degreesCounterClockwise)
                         {
                             rigidBody.rotation = 17.995f + 0.95f * rigidBody.rotation;
                         }
-                        else if (rigidBody.rotation < degreesInRadiansClockwise)
+                        else if (rigidBody.rotation < degreesClockwise)
                         {
                             rigidBody.rotation =               0.95f * rigidBody.rotation;
                         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class PrepareRaceTrail : MonoBehaviour 
 {
-    private List<LevelPosition> testTrail;
+    private List<LevelPosition> recordedTrail;
 
     private int lastPosInTrail = 0;
     private float totalTimeOfRecordedRace;
@@ -24,12 +24,12 @@ public class PrepareRaceTrail : MonoBehaviour
             RacePath racePath = RaceRecords.GetRacePath(GlobalModel.getInstance().currentGame.loadedLevel.info.levelId);
             if (racePath != null)
             {
-                testTrail = AnalyticsReporter.decodePlayerPath(racePath.path);
+                recordedTrail = AnalyticsReporter.decodePlayerPath(racePath.path);
                 partInToTrack = new List<float>();
                 lengthOfTrack = new List<float>();
-                if (testTrail.Count > 0)
+                if (recordedTrail.Count > 0)
                 {
-                    totalTimeOfRecordedRace = testTrail[testTrail.Count - 1].time;
+                    totalTimeOfRecordedRace = recordedTrail[recordedTrail.Count - 1].time;
 
                     LineRenderer lineRenderer = gameObject.GetComponent<LineRenderer>();
                     lineRenderer.positionCount = NR_OF_POSITIONS_PER_LINE_SEGMENT;
@@ -42,24 +42,24 @@ public class PrepareRaceTrail : MonoBehaviour
                         // but rather than doing a projection onto tiny lines, we are doing a bit of computation on the client side.
                         //
                         float fractionInTime = totalTimeOfRecordedRace * (iPos * 1f / lineRenderer.positionCount);
-                        for (; lastTrailIndex < (testTrail.Count - 1) && 
-                            testTrail[lastTrailIndex].time < fractionInTime; lastTrailIndex++)
+                        for (; lastTrailIndex < (recordedTrail.Count - 1) && 
+                            recordedTrail[lastTrailIndex].time < fractionInTime; lastTrailIndex++)
                         {
                             // empty statement, advance to the first trail point at or after this time
                         }
                         int prevIndex = (lastTrailIndex == 0) ? 0 : lastTrailIndex - 1;
 
-                        float timeDiffBetween = testTrail[lastTrailIndex].time - testTrail[prevIndex].time;
+                        float timeDiffBetween = recordedTrail[lastTrailIndex].time - recordedTrail[prevIndex].time;
                         float fractionOfTimeDiffBetween = 0.0f;
                         if (timeDiffBetween > 0)
                         {
-                            fractionOfTimeDiffBetween = (fractionInTime - testTrail[prevIndex].time) / timeDiffBetween;
+                            fractionOfTimeDiffBetween = (fractionInTime - recordedTrail[prevIndex].time) / timeDiffBetween;
                         }
                         lineRenderer.SetPosition(
                             iPos,
                             new Vector3(
-                                Mathf.Lerp(testTrail[prevIndex].xpos, testTrail[lastTrailIndex].xpos, fractionOfTimeDiffBetween),
-                                Mathf.Lerp(testTrail[prevIndex].ypos, testTrail[lastTrailIndex].ypos, fractionOfTimeDiffBetween),
+                                Mathf.Lerp(recordedTrail[prevIndex].xpos, recordedTrail[lastTrailIndex].xpos, fractionOfTimeDiffBetween),
+                                Mathf.Lerp(recordedTrail[prevIndex].ypos, recordedTrail[lastTrailIndex].ypos, fractionOfTimeDiffBetween),
                                 10));
                         SetEndOfGradient(0.0f);
                         timeOfRaceStart = Time.time;

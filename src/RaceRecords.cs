@@ -24,13 +24,13 @@ public class RaceRecords : MonoBehaviour
 
 	public static bool IsRacePathVisualisationEnabled () {
 		if (needsInitializationFromPreferences) {
-			string playerPostValue = PlayerPrefs.GetString (PlayerPrefsKeys.EnableRacePathDisplay, string.Empty);
-			if (playerPostValue.Length == 0) {
+			string playerPrefsValue = PlayerPrefs.GetString (PlayerPrefsKeys.EnableRacePathDisplay, string.Empty);
+			if (playerPrefsValue.Length == 0) {
 					enableRacePathVisualisation = true;
 			}
 			else {
 				enableRacePathVisualisation = true;
-				bool.TryParse (playerPostValue, out enableRacePathVisualisation);
+				bool.TryParse (playerPrefsValue, out enableRacePathVisualisation);
 			}
 			needsInitializationFromPreferences = false;
 		}
