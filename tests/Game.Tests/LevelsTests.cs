@@ -147,20 +147,20 @@ public class LevelsTests : GameTest {
 	public void LevelObjectsStandOnTheGround() {
 		foreach (string id in new[] { "GRTwinCaves", "DECanyonRun" }) {
 			LevelAssetModel level = Load(id);
-			Color[] d = (Resources.Load("levels/" + id + "_destructible") as Texture2D).GetPixels();
-			Color[] i = (Resources.Load("levels/" + id + "_indestructible") as Texture2D).GetPixels();
-			Func<long, long, bool> ground = (x, y) => d[(1007 - y) * 336 + x].a > 0 || i[(1007 - y) * 336 + x].a > 0;
+			Color[] destructible = (Resources.Load("levels/" + id + "_destructible") as Texture2D).GetPixels();
+			Color[] indestructible = (Resources.Load("levels/" + id + "_indestructible") as Texture2D).GetPixels();
+			Func<long, long, bool> ground = (x, y) => destructible[(1007 - y) * 336 + x].a > 0 || indestructible[(1007 - y) * 336 + x].a > 0;
 			var stands = new List<object>(level.levelData["players"] as List<object>);
 			foreach (object o in level.levelData["objects"] as List<object>) {
-				var obj = o as Dictionary<string, object>;
-				string type = obj["type"] as string;
+				var levelObject = o as Dictionary<string, object>;
+				string type = levelObject["type"] as string;
 				if (type.EndsWith("Cannon")) {
-					Assert.True(ground((long)obj["x"], (long)obj["y"]));
+					Assert.True(ground((long)levelObject["x"], (long)levelObject["y"]));
 				}
 				if (type == "FixedCannon") {
-					Assert.False(ground((long)obj["x"] + 8 * (long)obj["xdir"], (long)obj["y"] + 8 * (long)obj["ydir"]));
+					Assert.False(ground((long)levelObject["x"] + 8 * (long)levelObject["xdir"], (long)levelObject["y"] + 8 * (long)levelObject["ydir"]));
 				} else if (type == "LandingPlatform" || type == "PowerPod") {
-					stands.Add(obj);
+					stands.Add(levelObject);
 				}
 			}
 			foreach (Dictionary<string, object> p in stands) {

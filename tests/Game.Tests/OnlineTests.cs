@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The online jobs, played through the host against the stand-in server started here on a free port with a copy of its data.
+// Online play through the host, against the stand-in server started here on a free port with a copy of its data.
 public class OnlineTests : GameTest {
 	readonly string data = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 	readonly HttpListener server;

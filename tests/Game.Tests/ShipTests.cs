@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The ship's jobs played through the host: dogfight, race, in-game menu, game over; then the ship's rules.
+// The ship played through the host: dogfight, race, in-game menu, game over; then the ship's rules.
 public class ShipTests : GameTest {
 	public ShipTests() {
 		ToLevelSelector();

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The start-up and menu jobs, typed into the host as a player would.
+// Start-up and the menu, typed into the host as a player would.
 public class StartupAndMenuTests : GameTest {
 	static readonly List<string> printed = new List<string>();
 
